@@ -1,0 +1,12 @@
+namespace Evvovik.Configuration.Ini
+{
+    /// <summary>
+    /// Parsed or built INI content.
+    /// </summary>
+    public interface IIniFile
+    {
+        IIniProperties Properties { get; }
+
+        IIniSections Sections { get; }
+    }
+}
