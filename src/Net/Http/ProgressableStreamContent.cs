@@ -93,31 +93,27 @@ namespace Evvovik.Net.Http
                 // Initialize upload with total size.
                 _progressWatcher.InitializeUpload(totalUploadSize);
 
-                // The content stream is disposed once the copy ends, and that happens even if a
-                // read or write throws.
-                using (_contentStream)
+                // The content stream stays open, so that a later send can rewind it; Dispose
+                // disposes it. The loop ends only on a read of zero or less, so each chunk is
+                // counted exactly as it was read.
+                while (true)
                 {
-                    // The loop ends only on a read of zero or less, so each chunk is counted
-                    // exactly as it was read.
-                    while (true)
+                    // Read content into buffer.
+                    var byteRead = _contentStream.Read(buffer, 0, buffer.Length);
+
+                    // Bytes read from content buffer.
+                    if (byteRead <= 0)
                     {
-                        // Read content into buffer.
-                        var byteRead = _contentStream.Read(buffer, 0, buffer.Length);
-
-                        // Bytes read from content buffer.
-                        if (byteRead <= 0)
-                        {
-                            // Progress is reported before each write, so the count runs up to one
-                            // buffer ahead of the bytes that actually reached the destination.
-                            break;
-                        }
-
-                        // Updates bytes uploaded and triggers progress changed instance event.
-                        _progressWatcher.UpdateProgress(bytesUploaded += byteRead);
-
-                        // Write to destination stream.
-                        stream.Write(buffer, 0, byteRead);
+                        // Progress is reported before each write, so the count runs up to one
+                        // buffer ahead of the bytes that actually reached the destination.
+                        break;
                     }
+
+                    // Updates bytes uploaded and triggers progress changed instance event.
+                    _progressWatcher.UpdateProgress(bytesUploaded += byteRead);
+
+                    // Write to destination stream.
+                    stream.Write(buffer, 0, byteRead);
                 }
 
                 // Set as upload complete.
