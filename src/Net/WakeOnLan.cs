@@ -16,6 +16,7 @@ namespace Evvovik.Net
     {
         private readonly IThreadingUtility _threadingUtility;
         private readonly IUdpClientFactory _clientFactory;
+        private readonly IPEndPoint _targetEndPoint;
 
         /// <summary>
         /// Initializes a new instance of <see cref="WakeOnLan"/>.
@@ -23,9 +24,21 @@ namespace Evvovik.Net
         /// <param name="clientFactory">The <see cref="IUdpClient"/> factory.</param>
         /// <param name="threadingUtility"></param>
         public WakeOnLan(IUdpClientFactory clientFactory, IThreadingUtility threadingUtility)
+            : this(clientFactory, threadingUtility, new IPEndPoint(IPAddress.Broadcast, 4000))
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of <see cref="WakeOnLan"/>.
+        /// </summary>
+        /// <param name="clientFactory">The <see cref="IUdpClient"/> factory.</param>
+        /// <param name="threadingUtility"></param>
+        /// <param name="targetEndPoint">The endpoint the magic packet is sent to.</param>
+        public WakeOnLan(IUdpClientFactory clientFactory, IThreadingUtility threadingUtility, IPEndPoint targetEndPoint)
         {
             _threadingUtility = threadingUtility ?? throw new System.ArgumentNullException(nameof(threadingUtility));
             _clientFactory = clientFactory ?? throw new System.ArgumentNullException(nameof(clientFactory));
+            _targetEndPoint = targetEndPoint ?? throw new System.ArgumentNullException(nameof(targetEndPoint));
         }
 
         /// <summary>
@@ -73,7 +86,7 @@ namespace Evvovik.Net
 
                 await _threadingUtility.Fetch(() =>
                 {
-                    var sendTask = client.SendAsync(packet, packet.Length, new IPEndPoint(IPAddress.Broadcast, 4000));
+                    var sendTask = client.SendAsync(packet, packet.Length, _targetEndPoint);
                     sendTask.Wait(cancellationToken);
                     return sendTask.Result;
                 }, cancellationToken);

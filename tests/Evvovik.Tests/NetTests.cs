@@ -88,5 +88,27 @@ namespace Evvovik.Tests
 
             Assert.False(await portInfo.IsPortInUse(port));
         }
+
+        [Fact]
+        public async Task WakeOnLanSendsTheMagicPacketToTheTarget()
+        {
+            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                receiver.Client.ReceiveTimeout = 5000;
+                var wakeOnLan = new WakeOnLan(new UdpClientFactory(), new ThreadingUtility(), (IPEndPoint)receiver.Client.LocalEndPoint);
+                var mac = new byte[] { 0x01, 0x23, 0x45, 0x67, 0x89, 0xAB };
+                var expected = Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Repeat(mac, 16).SelectMany(b => b)).ToArray();
+                IPEndPoint from = null;
+
+                await wakeOnLan.Wake("01:23:45:67:89:AB");
+                Assert.Equal(expected, receiver.Receive(ref from));
+                await wakeOnLan.Wake(new PhysicalAddress(mac));
+                Assert.Equal(expected, receiver.Receive(ref from));
+
+                await Assert.ThrowsAsync<FormatException>(() => wakeOnLan.Wake("no hardware address"));
+                await Task.Delay(100);
+                Assert.Equal(0, receiver.Available);
+            }
+        }
     }
 }
