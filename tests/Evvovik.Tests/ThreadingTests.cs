@@ -46,13 +46,14 @@ namespace Evvovik.Tests
         }
 
         [Fact]
-        public void TokenTaskCompletesOnlyOnceCancelled()
+        public async Task TokenTaskCompletesOnlyOnceCancelled()
         {
             var cts = new CancellationTokenSource();
             var task = cts.Token.ToTask();
-            Assert.False(task.Wait(50));
+            await Task.Delay(50);
+            Assert.False(task.IsCompleted);
             cts.Cancel();
-            Assert.True(task.Wait(1000));
+            Assert.Same(task, await Task.WhenAny(task, Task.Delay(1000)));
         }
     }
 }
