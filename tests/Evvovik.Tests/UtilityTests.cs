@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Evvovik.Caching;
 using Evvovik.IO;
 using Evvovik.Logging;
+using Evvovik.Web;
 using Microsoft.Extensions.Logging.Abstractions;
 using Thinktecture;
 using Thinktecture.IO.Adapters;
@@ -76,6 +77,16 @@ namespace Evvovik.Tests
             Assert.Equal(8, units.Length);
             Assert.Equal("{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz}", units.First());
             Assert.Equal("{NewLine}{Exception}", units.Last());
+        }
+
+        [Fact]
+        public void MimeTypeFollowsTheExtension()
+        {
+            var lookup = new MimeTypeLookup();
+            Assert.Equal("application/pdf", lookup.GetMimeType("report.pdf"));
+            Assert.Equal("image/png", lookup.GetMimeType("Photo.PNG"));
+            Assert.Equal("application/octet-stream", lookup.GetMimeType("data.unknownext"));
+            Assert.Throws<ArgumentNullException>(() => lookup.GetMimeType(null));
         }
     }
 }
