@@ -37,12 +37,11 @@ namespace Evvovik.Analytics
             var aggregationKey = $"{httpMethod}|{controller}|{action}|{statusCode}|{hour:yyyy-MM-ddTHH}";
 
             var log = new AnalyticsRequestLog(aggregationKey, hour, hour.AddHours(1), httpMethod, controller, action, (HttpStatusCode)statusCode);
+            log.RecordRequest(duration);
             if (!_requestLogs.Insert(aggregationKey, log))
             {
-                log = _requestLogs.Get(aggregationKey);
+                _requestLogs.Get(aggregationKey).RecordRequest(duration);
             }
-
-            log.RecordRequest(duration);
         }
 
         public void LogApplicationStart()

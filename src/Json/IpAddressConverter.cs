@@ -15,7 +15,7 @@ namespace Evvovik.Json
         /// Determines whether this instance can convert the specified object type.
         /// </summary>
         /// <param name="objectType">Type of the object.</param>
-        public override bool CanConvert(Type objectType) => objectType == typeof(IPAddress);
+        public override bool CanConvert(Type objectType) => typeof(IPAddress).IsAssignableFrom(objectType);
 
         /// <summary>
         /// Writes the JSON representation of the object.

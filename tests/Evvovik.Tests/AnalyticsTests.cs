@@ -29,6 +29,7 @@ namespace Evvovik.Tests
             logger.LogRequest("GET", "Home", "Index", 200, TimeSpan.FromMilliseconds(30));
             logger.LogRequest("GET", "Home", "Index", 404, TimeSpan.FromMilliseconds(5));
             Assert.Throws<ArgumentException>(() => logger.LogRequest("GET", "Home", "Index", 200, TimeSpan.FromMilliseconds(-1)));
+            Assert.Throws<ArgumentException>(() => logger.LogRequest("GET", "Home", "Index", 500, TimeSpan.FromMilliseconds(-1)));
 
             clock.Now = new DateTime(2026, 3, 4, 10, 59, 59);
             Assert.Empty(logger.TakeRequestLogs());

@@ -29,7 +29,7 @@ namespace Evvovik.Tests
         {
             Name = "n",
             Kind = Kind.Beta,
-            Address = IPAddress.Parse("10.1.2.3"),
+            Address = IPAddress.Loopback,
             EndPoint = new IPEndPoint(IPAddress.Parse("::1"), 8080)
         };
 
@@ -46,7 +46,7 @@ namespace Evvovik.Tests
         {
             var utility = new JsonUtility();
             var json = utility.Serialize(Data);
-            Assert.Equal("{\"name\":\"n\",\"kind\":\"Beta\",\"address\":\"10.1.2.3\",\"endPoint\":{\"Address\":\"::1\",\"Port\":8080}}", json);
+            Assert.Equal("{\"name\":\"n\",\"kind\":\"Beta\",\"address\":\"127.0.0.1\",\"endPoint\":{\"Address\":\"::1\",\"Port\":8080}}", json);
             AssertSame(utility.Deserialize<Sample>(new MemoryStream(Encoding.UTF8.GetBytes(json))));
 
             var stream = new MemoryStream();
