@@ -86,16 +86,11 @@ namespace Evvovik.Net.Http
 
             using (X509Chain localValidationChain = _validationChainFactory.Invoke())
             {
-                if (errors == SslPolicyErrors.RemoteCertificateNameMismatch)
+                // A certificate issued for another host is refused: only the pinned public key above
+                // accepts it, a known chain does not.
+                if (errors == SslPolicyErrors.RemoteCertificateChainErrors)
                 {
-                    // We have a name missmatch, we need to check if its a legit certificate.
-                    return ValidateChainElementsAreCorrect(chain, localValidationChain);
-                }
-
-                if (errors == (SslPolicyErrors.RemoteCertificateNameMismatch |
-                               SslPolicyErrors.RemoteCertificateChainErrors))
-                {
-                    // We have a name missmatch and cert error, we need to check if we have a custom chain rule to fix that
+                    // We have a cert error, we need to check if we have a custom chain rule to fix that
                     return certificate is X509Certificate2 cert2 && ValidateAgainstChain(cert2, localValidationChain);
                 }
 
