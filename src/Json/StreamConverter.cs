@@ -46,6 +46,14 @@ namespace Evvovik.Json
             int bytesRead;
             while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
             {
+                // Fill the buffer, so that only the last block is padded: a short read (a network
+                // stream) would otherwise put padding in the middle of the string.
+                int more;
+                while (bytesRead < buffer.Length && (more = stream.Read(buffer, bytesRead, buffer.Length - bytesRead)) > 0)
+                {
+                    bytesRead += more;
+                }
+
                 int base64Chars = Convert.ToBase64CharArray(buffer, 0, bytesRead, base64Buffer, 0);
                 for (var i = 0; i < base64Chars; i++)
                 {

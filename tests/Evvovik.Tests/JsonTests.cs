@@ -60,6 +60,13 @@ namespace Evvovik.Tests
             public Stream Body { get; set; }
         }
 
+        private class ShortReadStream : MemoryStream
+        {
+            public ShortReadStream(byte[] bytes) : base(bytes) { }
+
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 100));
+        }
+
         [Fact]
         public void StreamConverterWritesBase64AndReadsItBack()
         {
@@ -69,6 +76,8 @@ namespace Evvovik.Tests
 
             var json = JsonConvert.SerializeObject(new Upload { Body = new MemoryStream(bytes) }, settings);
             Assert.Equal("{\"Body\":\"" + Convert.ToBase64String(bytes) + "\"}", json);
+
+            Assert.Equal(json, JsonConvert.SerializeObject(new Upload { Body = new ShortReadStream(bytes) }, settings));
 
             var back = JsonConvert.DeserializeObject<Upload>(json, settings);
             Assert.Equal(bytes, ((MemoryStream)back.Body).ToArray());
