@@ -87,7 +87,7 @@ namespace Evvovik.Net
                     {
                         try
                         {
-                            using (var args = _socketFactory.CreateSocketAsyncEventArgs(new IPEndPoint(IPAddress.Loopback, port)))
+                            using (var args = _socketFactory.CreateSocketAsyncEventArgs(new IPEndPoint(addressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Loopback : IPAddress.Loopback, port)))
                             {
                                 // Linked so that the caller's cancellation also ends the wait
                                 // below.
@@ -112,6 +112,9 @@ namespace Evvovik.Net
 
                                     args.Completed -= OnSocketOperationCompleted;
                                     cts.Cancel();
+                                    // The caller's cancellation also ends the wait; the port is then
+                                    // not known to be free.
+                                    cancellationToken.ThrowIfCancellationRequested();
 
                                     // A refused or timed out connect leaves the socket unconnected
                                     // and counts as free.

@@ -87,6 +87,17 @@ namespace Evvovik.Tests
             }
 
             Assert.False(await portInfo.IsPortInUse(port));
+
+            var listener6 = new TcpListener(IPAddress.IPv6Loopback, 0);
+            listener6.Start();
+            try
+            {
+                Assert.True(await portInfo.IsPortInUse(((IPEndPoint)listener6.LocalEndpoint).Port, AddressFamily.InterNetworkV6));
+            }
+            finally
+            {
+                listener6.Stop();
+            }
         }
 
         [Fact]
