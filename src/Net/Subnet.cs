@@ -228,7 +228,7 @@ namespace Evvovik.Net
         public static Dictionary<string, int> GetPrefixLengthLookupInLinux()
         {
             // Extract IP addresses with /-prefix
-            var p = new Process
+            using (var p = new Process
                           {
                               StartInfo =
                               {
@@ -237,21 +237,22 @@ namespace Evvovik.Net
                                   UseShellExecute = false,
                                   RedirectStandardOutput = true
                               }
-                          };
+                          })
+            {
+                p.Start();
+                var output = p.StandardOutput;
+                // The output is read only after the process exits; a large output could fill the
+                // pipe before that.
+                p.WaitForExit();
 
-            p.Start();
-            var output = p.StandardOutput;
-            // The output is read only after the process exits; a large output could fill the pipe
-            // before that.
-            p.WaitForExit();
+                var results = output.ReadToEnd()
+                    .Split('\n')
+                    .Where(l => !string.IsNullOrWhiteSpace(l))
+                    .Select(line => line.Split('/'))
+                    .ToDictionary(pair => BitConverter.ToString(IPAddress.Parse(pair[0].Trim()).GetAddressBytes()), pair => int.Parse(pair[1].Trim()));
 
-            var results = output.ReadToEnd()
-                .Split('\n')
-                .Where(l => !string.IsNullOrWhiteSpace(l))
-                .Select(line => line.Split('/'))
-                .ToDictionary(pair => BitConverter.ToString(IPAddress.Parse(pair[0].Trim()).GetAddressBytes()), pair => int.Parse(pair[1].Trim()));
-
-            return results;
+                return results;
+            }
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Evvovik.Threading
 
             // Ctrl+C sets the exit flag and cancels the current run's source. Setting args.Cancel
             // keeps the process alive so the loop can end in an orderly way.
-            Console.CancelKeyPress += (sender, args) =>
+            ConsoleCancelEventHandler onCancelKeyPress = (sender, args) =>
                 {
                     exitApp = true;
                     try
@@ -48,6 +48,7 @@ namespace Evvovik.Threading
                         args.Cancel = true;
                     }
                 };
+            Console.CancelKeyPress += onCancelKeyPress;
 
             // Calls the callback again until it returns true or Ctrl+C was pressed; the callback
             // is expected to block until its process ends.
@@ -60,6 +61,9 @@ namespace Evvovik.Threading
                     exitApp = true;
                 }
             }
+
+            // Once the loop has ended, Ctrl+C ends the process again.
+            Console.CancelKeyPress -= onCancelKeyPress;
         }
     }
 }

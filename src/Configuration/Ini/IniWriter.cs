@@ -7,7 +7,8 @@ namespace Evvovik.Configuration.Ini
 {
     /// <summary>
     /// Writes global properties first and then each section. Values are written without quotes,
-    /// with CR/LF escaped so that each stays on one line.
+    /// unless the parser would trim or unquote them, with CR/LF escaped so that each stays on one
+    /// line.
     /// </summary>
     public class IniWriter : IIniWriter
     {
@@ -85,8 +86,15 @@ namespace Evvovik.Configuration.Ini
                 // A value such as "a\nb" is written as a literal backslash followed by n. The
                 // parser does not turn this back into a newline, so the round trip is not
                 // symmetric. A null value is written as an empty line after '='.
-                writer.WriteLine(property.Value?.Replace("\n", "\\n")
-                    .Replace("\r", "\\r"));
+                var value = property.Value?.Replace("\n", "\\n")
+                    .Replace("\r", "\\r");
+                // Leading or trailing blanks, or enclosing quotes, would be lost when parsed again.
+                if (value != null && (value.Trim() != value || value.Length > 1 && value[0] == '"' && value[value.Length - 1] == '"'))
+                {
+                    value = "\"" + value + "\"";
+                }
+
+                writer.WriteLine(value);
             }
         }
     }

@@ -88,7 +88,7 @@ namespace Evvovik.Net.Http
                 var totalUploadSize = _contentStream.Length;
 
                 // Bytes loaded.
-                var bytesUploaded = 0;
+                long bytesUploaded = 0;
 
                 // Initialize upload with total size.
                 _progressWatcher.InitializeUpload(totalUploadSize);
