@@ -183,11 +183,11 @@ namespace Evvovik.Net
                 }
 
                 var prefixLength = GetPrefixLength(entry);
-                var networkAddress1 = TryGetCommonNetworkAddress(address, entry.Address, prefixLength);
-                if (networkAddress1 != null)
+                var networkAddress = TryGetCommonNetworkAddress(address, entry.Address, prefixLength);
+                if (networkAddress != null)
                 {
                     var subnetMask = new IPAddress(GetSubnetBytes(entry.Address.GetAddressBytes().Length, prefixLength));
-                    return new SubnetInfo(address, entry.Address.ToImplementation(), networkAddress1, subnetMask, prefixLength, entry.GetPhysicalAddress().ToImplementation());
+                    return new SubnetInfo(address, entry.Address.ToImplementation(), networkAddress, subnetMask, prefixLength, entry.GetPhysicalAddress().ToImplementation());
 
                 }
             }
@@ -195,7 +195,7 @@ namespace Evvovik.Net
             return null;
         }
 
-        private int GetPrefixLength(ISubnetContextEntry ctx)
+        private int GetPrefixLength(ISubnetContextEntry entry)
         {
             // Prefix lengths come from the ip command on Linux instead of the interface
             // information.
@@ -203,7 +203,7 @@ namespace Evvovik.Net
             {
                 // Key is the address bytes as hex with dashes, the same format used when the table
                 // is built.
-                var key = BitConverter.ToString(ctx.Address.GetAddressBytes());
+                var key = BitConverter.ToString(entry.Address.GetAddressBytes());
                 if (_prefixLengthLookupInLinux != null && _prefixLengthLookupInLinux.TryGetValue(key, out var prefixLength))
                 {
                     return prefixLength;
@@ -217,11 +217,11 @@ namespace Evvovik.Net
                 }
 
                 // The address has no entry even after a fresh read.
-                throw new Exception($"Could not fetch prefix length for address: {ctx.Address}.");
+                throw new Exception($"Could not fetch prefix length for address: {entry.Address}.");
             }
             else
             {
-                return ctx.PrefixLength;
+                return entry.PrefixLength;
             }
         }
 
@@ -285,10 +285,10 @@ namespace Evvovik.Net
                 throw new ArgumentException("Prefix length cannot be negative", nameof(prefixLength));
             }
 
-            var ipAdressBytes = address.GetAddressBytes();
-            var subnetMaskBytes = GetSubnetBytes(ipAdressBytes.Length, prefixLength);
+            var ipAddressBytes = address.GetAddressBytes();
+            var subnetMaskBytes = GetSubnetBytes(ipAddressBytes.Length, prefixLength);
 
-            return GetNetworkAddress(ipAdressBytes, subnetMaskBytes);
+            return GetNetworkAddress(ipAddressBytes, subnetMaskBytes);
         }
 
         /// <inheritdoc />
@@ -304,25 +304,25 @@ namespace Evvovik.Net
                 throw new ArgumentNullException(nameof(subnetMask));
             }
 
-            var ipAdressBytes = address.GetAddressBytes();
+            var ipAddressBytes = address.GetAddressBytes();
             var subnetMaskBytes = subnetMask.GetAddressBytes();
-            return GetNetworkAddress(ipAdressBytes, subnetMaskBytes);
+            return GetNetworkAddress(ipAddressBytes, subnetMaskBytes);
         }
 
-        private IPAddress GetNetworkAddress(byte[] ipAdressBytes, byte[] subnetMaskBytes)
+        private IPAddress GetNetworkAddress(byte[] ipAddressBytes, byte[] subnetMaskBytes)
         {
-            if (ipAdressBytes.Length != subnetMaskBytes.Length)
+            if (ipAddressBytes.Length != subnetMaskBytes.Length)
             {
-                throw new ArgumentException($"The length of the address must match the length of the subnet mask. Address: {new IPAddress(ipAdressBytes)}, Subnet mask: {new IPAddress(subnetMaskBytes)}.");
+                throw new ArgumentException($"The length of the address must match the length of the subnet mask. Address: {new IPAddress(ipAddressBytes)}, Subnet mask: {new IPAddress(subnetMaskBytes)}.");
             }
 
-            var broadcastAddress = new byte[ipAdressBytes.Length];
-            for (var i = 0; i < broadcastAddress.Length; i++)
+            var networkAddressBytes = new byte[ipAddressBytes.Length];
+            for (var i = 0; i < networkAddressBytes.Length; i++)
             {
-                broadcastAddress[i] = (byte) (ipAdressBytes[i] & subnetMaskBytes[i]);
+                networkAddressBytes[i] = (byte) (ipAddressBytes[i] & subnetMaskBytes[i]);
             }
 
-            return new IPAddress(broadcastAddress);
+            return new IPAddress(networkAddressBytes);
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace Evvovik.Net
         private byte[] GetSubnetBytes(int addressLength, int prefixLength)
         {
             var subnetMaskBytes = new byte[addressLength];
-            var numberOfRestBytes = prefixLength % 8;
+            var numberOfRestBits = prefixLength % 8;
             var numberOfCompleteBytes = prefixLength / 8;
 
             if (prefixLength > addressLength * 8)
@@ -349,7 +349,7 @@ namespace Evvovik.Net
             // the end is written.
             if (addressLength > numberOfCompleteBytes)
             {
-                subnetMaskBytes[numberOfCompleteBytes] = ConvertToBitMask(numberOfRestBytes);
+                subnetMaskBytes[numberOfCompleteBytes] = ConvertToBitMask(numberOfRestBits);
             }
 
             return subnetMaskBytes;
@@ -358,10 +358,10 @@ namespace Evvovik.Net
         /// <summary>
         /// Sets the top n bits of a byte, for example n = 4 gives 0xF0.
         /// </summary>
-        private byte ConvertToBitMask(int numberOfRestBytes)
+        private byte ConvertToBitMask(int numberOfRestBits)
         {
             byte bitMask = 0x00;
-            for (var i = numberOfRestBytes - 1; i >= 0; i--)
+            for (var i = numberOfRestBits - 1; i >= 0; i--)
             {
                 bitMask |= (byte) (1 << 7 - i);
             }
