@@ -145,15 +145,14 @@ namespace Evvovik.Threading
 
                                     sw.Stop();
 
-                                    // Remaining wait, not the execution time. For example, with a
-                                    // 10 s interval and a 3 s run it waits 7 s; a 12 s run gives
-                                    // -2 s and no wait.
-                                    var actionExecutionTime = _interval - sw.Elapsed;
-                                    if (actionExecutionTime.Ticks > 0 && !cancellationToken.IsCancellationRequested)
+                                    // For example, with a 10 s interval and a 3 s run it waits
+                                    // 7 s; a 12 s run gives -2 s and no wait.
+                                    var remainingDelay = _interval - sw.Elapsed;
+                                    if (remainingDelay.Ticks > 0 && !cancellationToken.IsCancellationRequested)
                                     {
                                         // Cancellation makes this throw, which ends the loop
                                         // through the finally block and so signals Stop.
-                                        _threadingUtility.Delay(actionExecutionTime, cancellationToken).Wait(cancellationToken);
+                                        _threadingUtility.Delay(remainingDelay, cancellationToken).Wait(cancellationToken);
                                     }
                                 }
                             }

@@ -33,7 +33,7 @@ namespace Evvovik.Threading
         {
             // Adapts a parameterless action; the action cannot see the cancellation token, so Stop
             // only takes effect between runs.
-            return new PeriodicTask(_logger, _threadingUtility, interval, (Action<CancellationToken>)(token => action.Invoke()));
+            return new PeriodicTask(_logger, _threadingUtility, interval, token => action.Invoke());
         }
 
         /// <inheritdoc />
