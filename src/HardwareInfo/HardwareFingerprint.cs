@@ -29,10 +29,10 @@ namespace Evvovik.HardwareInfo
 
         private string CalculateFingerprint()
         {
-            var result = GetMacAddresses();
+            var macAddresses = GetMacAddresses();
             using (var sha1 = SHA1.Create())
             {
-                var bytes = sha1.ComputeHash(Encoding.ASCII.GetBytes(result));
+                var bytes = sha1.ComputeHash(Encoding.ASCII.GetBytes(macAddresses));
                 // Gives 40 uppercase hex characters, two per byte of the 20-byte SHA-1 hash.
                 return string.Join(string.Empty, bytes.Select(b => b.ToString("X2")));
             }
@@ -45,8 +45,7 @@ namespace Evvovik.HardwareInfo
         /// </summary>
         private string GetMacAddresses()
         {
-            var result = string.Empty;
-            result = _nicInfo.GetAllNetworkInterfaces()
+            return _nicInfo.GetAllNetworkInterfaces()
                 .Where(nic => nic.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Ethernet ||
                               nic.NetworkInterfaceType ==
                               System.Net.NetworkInformation.NetworkInterfaceType.GigabitEthernet)
@@ -56,9 +55,7 @@ namespace Evvovik.HardwareInfo
                 .Where(i => !string.IsNullOrWhiteSpace(i))
                 .Select(i => i.ToUpperInvariant())
                 .OrderBy(i => i, StringComparer.Ordinal)
-                .Aggregate(result, (current, i) => current + i);
-
-            return result;
+                .Aggregate(string.Empty, (current, i) => current + i);
         }
     }
 }

@@ -61,8 +61,7 @@ namespace Evvovik.Net
                     {
                         response.EnsureSuccessStatusCode();
                         // The body must be a JSON boolean; false counts as not reachable.
-                        var reachable = await response.Content.ReadAsJsonAsync<bool>();
-                        return reachable;
+                        return await response.Content.ReadAsJsonAsync<bool>();
                     }
                 }
             }
