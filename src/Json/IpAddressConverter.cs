@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace Evvovik.Json
 {
     /// <summary>
-    /// ConvertsRepresents a converter for the <see cref="IPAddress"/> class.
+    /// Represents a converter for the <see cref="IPAddress"/> class.
     /// </summary>
     /// <seealso cref="JsonConverter" />
     public class IpAddressConverter : JsonConverter

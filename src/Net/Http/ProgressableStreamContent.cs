@@ -99,10 +99,10 @@ namespace Evvovik.Net.Http
                 while (true)
                 {
                     // Read content into buffer.
-                    var byteRead = _contentStream.Read(buffer, 0, buffer.Length);
+                    var bytesRead = _contentStream.Read(buffer, 0, buffer.Length);
 
                     // Bytes read from content buffer.
-                    if (byteRead <= 0)
+                    if (bytesRead <= 0)
                     {
                         // Progress is reported before each write, so the count runs up to one
                         // buffer ahead of the bytes that actually reached the destination.
@@ -110,10 +110,10 @@ namespace Evvovik.Net.Http
                     }
 
                     // Updates bytes uploaded and triggers progress changed instance event.
-                    _progressWatcher.UpdateProgress(bytesUploaded += byteRead);
+                    _progressWatcher.UpdateProgress(bytesUploaded += bytesRead);
 
                     // Write to destination stream.
-                    stream.Write(buffer, 0, byteRead);
+                    stream.Write(buffer, 0, bytesRead);
                 }
 
                 // Set as upload complete.
