@@ -36,9 +36,9 @@ namespace Evvovik.Net
         /// <param name="targetEndPoint">The endpoint the magic packet is sent to.</param>
         public WakeOnLan(IUdpClientFactory clientFactory, IThreadingUtility threadingUtility, IPEndPoint targetEndPoint)
         {
-            _threadingUtility = threadingUtility ?? throw new System.ArgumentNullException(nameof(threadingUtility));
-            _clientFactory = clientFactory ?? throw new System.ArgumentNullException(nameof(clientFactory));
-            _targetEndPoint = targetEndPoint ?? throw new System.ArgumentNullException(nameof(targetEndPoint));
+            _threadingUtility = threadingUtility ?? throw new ArgumentNullException(nameof(threadingUtility));
+            _clientFactory = clientFactory ?? throw new ArgumentNullException(nameof(clientFactory));
+            _targetEndPoint = targetEndPoint ?? throw new ArgumentNullException(nameof(targetEndPoint));
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Evvovik.Net
         public Task Wake(string macAddress, CancellationToken cancellationToken = default)
         {
             macAddress = macAddress?.Replace(":", string.Empty).Trim() ?? throw new ArgumentNullException(nameof(macAddress));
-            return Wake(System.Net.NetworkInformation.PhysicalAddress.Parse(macAddress), cancellationToken);
+            return Wake(PhysicalAddress.Parse(macAddress), cancellationToken);
         }
 
         /// <summary>
@@ -59,11 +59,11 @@ namespace Evvovik.Net
         /// <param name="macAddress">The physical mac address of the target computer.</param>
         /// <param name="cancellationToken">A cancellation token.</param>
         /// <returns>A <see cref="Task"/>.</returns>
-        public async Task Wake(System.Net.NetworkInformation.PhysicalAddress macAddress, CancellationToken cancellationToken = default)
+        public async Task Wake(PhysicalAddress macAddress, CancellationToken cancellationToken = default)
         {
             if (macAddress == null)
             {
-                throw new System.ArgumentNullException(nameof(macAddress));
+                throw new ArgumentNullException(nameof(macAddress));
             }
 
             byte[] macAddr = macAddress.GetAddressBytes();

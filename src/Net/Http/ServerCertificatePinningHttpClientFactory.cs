@@ -77,7 +77,7 @@ namespace Evvovik.Net.Http
             }
 
             // We have a chain trust error, lets check if we have a matching public key
-            if (System.StringComparer.OrdinalIgnoreCase.Equals(
+            if (StringComparer.OrdinalIgnoreCase.Equals(
                 Convert.ToBase64String(certificate.GetPublicKey()), _publicKey))
             {
                 // We have a pinned certificate, so its fine
