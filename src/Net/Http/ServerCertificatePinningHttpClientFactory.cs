@@ -84,17 +84,17 @@ namespace Evvovik.Net.Http
                 return true;
             }
 
+            // A certificate issued for another host is refused: only the pinned public key above
+            // accepts it, a known chain does not.
+            if (errors != SslPolicyErrors.RemoteCertificateChainErrors)
+            {
+                return false;
+            }
+
             using (X509Chain localValidationChain = _validationChainFactory.Invoke())
             {
-                // A certificate issued for another host is refused: only the pinned public key above
-                // accepts it, a known chain does not.
-                if (errors == SslPolicyErrors.RemoteCertificateChainErrors)
-                {
-                    // We have a cert error, we need to check if we have a custom chain rule to fix that
-                    return certificate is X509Certificate2 cert2 && ValidateAgainstChain(cert2, localValidationChain);
-                }
-
-                return false;
+                // We have a cert error, we need to check if we have a custom chain rule to fix that
+                return certificate is X509Certificate2 cert2 && ValidateAgainstChain(cert2, localValidationChain);
             }
         }
     }
